@@ -1,0 +1,6 @@
+public class BaseStoryInst
+{
+	public int id;
+	public string type;
+	public int startTime;
+}

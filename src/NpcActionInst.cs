@@ -1,0 +1,5 @@
+public class NpcActionInst : NpcStoryInst
+{
+	public string action;
+	public int delay;
+}

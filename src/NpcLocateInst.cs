@@ -1,0 +1,7 @@
+public class NpcLocateInst : NpcStoryInst
+{
+	public float x;
+	public float y;
+	public float z;
+	public float rotateY;
+}

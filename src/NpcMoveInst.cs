@@ -1,0 +1,6 @@
+public class NpcMoveInst : NpcLocateInst
+{
+	public int moveSpeed;
+	public bool isCloseToTerrain = true;
+	public int moveActionType;
+}

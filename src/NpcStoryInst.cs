@@ -1,0 +1,5 @@
+public class NpcStoryInst : BaseStoryInst
+{
+	public int npcId;
+	public int npcExtendID;
+}

@@ -1,0 +1,4 @@
+public class NpcTalkInst : NpcStoryInst
+{
+	public string msg;
+}

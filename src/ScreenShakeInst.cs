@@ -1,0 +1,5 @@
+public class ScreenShakeInst : BaseStoryInst
+{
+	public int delay;
+	public int intensity = 1;
+}

@@ -1,0 +1,5 @@
+public class TipsInst : BaseStoryInst
+{
+	public string title;
+	public string msg;
+}
