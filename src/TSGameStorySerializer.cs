@@ -207,11 +207,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					// once the concrete type is known. Fields 5 to 10 below follow the same rule.
 					value = (BaseStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				BlackScreenInst blackScreenInst = (BlackScreenInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				BlackScreenInst result = TSGameStorySerializer.Read(blackScreenInst, reader);
+				value = TSGameStorySerializer.Read((BlackScreenInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 5)
@@ -222,11 +220,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (BaseStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				CameraInst cameraInst = (CameraInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				CameraInst result = TSGameStorySerializer.Read(cameraInst, reader);
+				value = TSGameStorySerializer.Read((CameraInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 6)
@@ -237,11 +233,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (BaseStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				EffectInst effectInst = (EffectInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				EffectInst result = TSGameStorySerializer.Read(effectInst, reader);
+				value = TSGameStorySerializer.Read((EffectInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 7)
@@ -252,11 +246,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (BaseStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcStoryInst npcStoryInst = (NpcStoryInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcStoryInst result = TSGameStorySerializer.Read(npcStoryInst, reader);
+				value = TSGameStorySerializer.Read((NpcStoryInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 8)
@@ -267,11 +259,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (BaseStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				ScreenShakeInst screenShakeInst = (ScreenShakeInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				ScreenShakeInst result = TSGameStorySerializer.Read(screenShakeInst, reader);
+				value = TSGameStorySerializer.Read((ScreenShakeInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 9)
@@ -282,11 +272,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (BaseStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				SoundInst soundInst = (SoundInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				SoundInst result = TSGameStorySerializer.Read(soundInst, reader);
+				value = TSGameStorySerializer.Read((SoundInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 10)
@@ -297,11 +285,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (BaseStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				TipsInst tipsInst = (TipsInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				TipsInst result = TSGameStorySerializer.Read(tipsInst, reader);
+				value = TSGameStorySerializer.Read((TipsInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			// Unknown field numbers are skipped, so data that carries extra fields still reads. An
@@ -992,11 +978,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					// same holds for fields 4 to 7 below.
 					value = (NpcStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcActionInst npcActionInst = (NpcActionInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcActionInst result = TSGameStorySerializer.Read(npcActionInst, reader);
+				value = TSGameStorySerializer.Read((NpcActionInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 4)
@@ -1007,11 +991,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (NpcStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcDialogueInst npcDialogueInst = (NpcDialogueInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcDialogueInst result = TSGameStorySerializer.Read(npcDialogueInst, reader);
+				value = TSGameStorySerializer.Read((NpcDialogueInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 5)
@@ -1022,11 +1004,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (NpcStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcDisappearInst npcDisappearInst = (NpcDisappearInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcDisappearInst result = TSGameStorySerializer.Read(npcDisappearInst, reader);
+				value = TSGameStorySerializer.Read((NpcDisappearInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 6)
@@ -1037,11 +1017,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (NpcStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcLocateInst npcLocateInst = (NpcLocateInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcLocateInst result = TSGameStorySerializer.Read(npcLocateInst, reader);
+				value = TSGameStorySerializer.Read((NpcLocateInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 7)
@@ -1052,11 +1030,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (NpcStoryInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcTalkInst npcTalkInst = (NpcTalkInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcTalkInst result = TSGameStorySerializer.Read(npcTalkInst, reader);
+				value = TSGameStorySerializer.Read((NpcTalkInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (value == null)
@@ -1385,11 +1361,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (NpcLocateInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcMoveInst npcMoveInst = (NpcMoveInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcMoveInst result = TSGameStorySerializer.Read(npcMoveInst, reader);
+				value = TSGameStorySerializer.Read((NpcMoveInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (num == 6)
@@ -1400,11 +1374,9 @@ public sealed class TSGameStorySerializer : TypeModel
 					ProtoReader.NoteObject(created, reader);
 					value = (NpcLocateInst)ProtoReader.Merge(reader, value, created);
 				}
-				NpcAppearInst npcAppearInst = (NpcAppearInst)value;
 				SubItemToken token = ProtoReader.StartSubItem(reader);
-				NpcAppearInst result = TSGameStorySerializer.Read(npcAppearInst, reader);
+				value = TSGameStorySerializer.Read((NpcAppearInst)value, reader);
 				ProtoReader.EndSubItem(token, reader);
-				value = result;
 				continue;
 			}
 			if (value == null)
