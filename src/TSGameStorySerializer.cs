@@ -2115,10 +2115,9 @@ public sealed class TSGameStorySerializer : TypeModel
 				while (reader.TryReadFieldHeader(fieldNumber));
 				// insts is assigned only when a new list was made here, because an existing list
 				// was already filled in place.
-				List<BaseStoryInst> replacement = (original != list) ? list : null;
-				if (replacement != null)
+				if (original != list)
 				{
-					value.insts = replacement;
+					value.insts = list;
 				}
 				continue;
 			}
