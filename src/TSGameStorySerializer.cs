@@ -526,7 +526,7 @@ public sealed class TSGameStorySerializer : TypeModel
 		string bindNpcBipName = value.bindNpcBipName;
 		// Unlike name, an empty bindNpcBipName is also left out. As a result, "" reads back as the
 		// starting value of the field, not as "".
-		if (bindNpcBipName != null && !(bindNpcBipName == ""))
+		if (bindNpcBipName != null && bindNpcBipName != "")
 		{
 			ProtoWriter.WriteFieldHeader(6, WireType.String, writer);
 			ProtoWriter.WriteString(bindNpcBipName, writer);
@@ -1404,7 +1404,7 @@ public sealed class TSGameStorySerializer : TypeModel
 			TypeModel.ThrowUnexpectedSubtype(typeof(NpcAppearInst), value.GetType());
 		}
 		string defaultAnimatioin = value.defaultAnimatioin;
-		if (defaultAnimatioin != null && !(defaultAnimatioin == ""))
+		if (defaultAnimatioin != null && defaultAnimatioin != "")
 		{
 			ProtoWriter.WriteFieldHeader(1, WireType.String, writer);
 			ProtoWriter.WriteString(defaultAnimatioin, writer);
