@@ -153,14 +153,14 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
+			int fieldNumber = reader.ReadFieldHeader();
 			// ReadFieldHeader gives 0 at the end of the current message or stream, which ends the
 			// loop.
-			if (num <= 0)
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -170,7 +170,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.id = reader.ReadInt32();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -184,7 +184,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -194,7 +194,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.startTime = reader.ReadInt32();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				// While value is still null, the cast below is allowed on null, and the subtype
 				// Read creates the instance itself.
@@ -212,7 +212,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value != null && !(value is CameraInst))
 				{
@@ -225,7 +225,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value != null && !(value is EffectInst))
 				{
@@ -238,7 +238,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 7)
+			if (fieldNumber == 7)
 			{
 				if (value != null && !(value is NpcStoryInst))
 				{
@@ -251,7 +251,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 8)
+			if (fieldNumber == 8)
 			{
 				if (value != null && !(value is ScreenShakeInst))
 				{
@@ -264,7 +264,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 9)
+			if (fieldNumber == 9)
 			{
 				if (value != null && !(value is SoundInst))
 				{
@@ -277,7 +277,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 10)
+			if (fieldNumber == 10)
 			{
 				if (value != null && !(value is TipsInst))
 				{
@@ -381,12 +381,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -396,7 +396,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.x = reader.ReadSingle();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -406,7 +406,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.y = reader.ReadSingle();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -416,7 +416,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.z = reader.ReadSingle();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value == null)
 				{
@@ -426,7 +426,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.panAngle = reader.ReadSingle();
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value == null)
 				{
@@ -436,7 +436,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.tiltAngle = reader.ReadSingle();
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value == null)
 				{
@@ -446,7 +446,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.distance = reader.ReadSingle();
 				continue;
 			}
-			if (num == 7)
+			if (fieldNumber == 7)
 			{
 				if (value == null)
 				{
@@ -456,7 +456,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.movieFrameTime = reader.ReadInt32();
 				continue;
 			}
-			if (num == 8)
+			if (fieldNumber == 8)
 			{
 				if (value == null)
 				{
@@ -599,12 +599,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -619,7 +619,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -629,7 +629,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.effType = reader.ReadInt32();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -639,7 +639,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.target = reader.ReadInt32();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value == null)
 				{
@@ -649,7 +649,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.bindNpcID = reader.ReadInt32();
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value == null)
 				{
@@ -659,7 +659,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.bindNpcExtendID = reader.ReadInt32();
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value == null)
 				{
@@ -673,7 +673,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 7)
+			if (fieldNumber == 7)
 			{
 				if (value == null)
 				{
@@ -683,7 +683,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.delayTime = reader.ReadInt32();
 				continue;
 			}
-			if (num == 8)
+			if (fieldNumber == 8)
 			{
 				if (value == null)
 				{
@@ -693,7 +693,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.loop = reader.ReadBoolean();
 				continue;
 			}
-			if (num == 9)
+			if (fieldNumber == 9)
 			{
 				if (value == null)
 				{
@@ -703,7 +703,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.loopCount = reader.ReadInt32();
 				continue;
 			}
-			if (num == 10)
+			if (fieldNumber == 10)
 			{
 				if (value == null)
 				{
@@ -713,7 +713,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.scale = reader.ReadSingle();
 				continue;
 			}
-			if (num == 11)
+			if (fieldNumber == 11)
 			{
 				if (value == null)
 				{
@@ -723,7 +723,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.x = reader.ReadSingle();
 				continue;
 			}
-			if (num == 12)
+			if (fieldNumber == 12)
 			{
 				if (value == null)
 				{
@@ -733,7 +733,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.y = reader.ReadSingle();
 				continue;
 			}
-			if (num == 13)
+			if (fieldNumber == 13)
 			{
 				if (value == null)
 				{
@@ -743,7 +743,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.z = reader.ReadSingle();
 				continue;
 			}
-			if (num == 14)
+			if (fieldNumber == 14)
 			{
 				if (value == null)
 				{
@@ -753,7 +753,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.rotX = reader.ReadSingle();
 				continue;
 			}
-			if (num == 15)
+			if (fieldNumber == 15)
 			{
 				if (value == null)
 				{
@@ -763,7 +763,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.rotY = reader.ReadSingle();
 				continue;
 			}
-			if (num == 16)
+			if (fieldNumber == 16)
 			{
 				if (value == null)
 				{
@@ -816,12 +816,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -831,7 +831,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.delay = reader.ReadInt32();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -943,12 +943,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -958,7 +958,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.npcId = reader.ReadInt32();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -968,7 +968,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.npcExtendID = reader.ReadInt32();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value != null && !(value is NpcActionInst))
 				{
@@ -983,7 +983,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value != null && !(value is NpcDialogueInst))
 				{
@@ -996,7 +996,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value != null && !(value is NpcDisappearInst))
 				{
@@ -1009,7 +1009,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value != null && !(value is NpcLocateInst))
 				{
@@ -1022,7 +1022,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 7)
+			if (fieldNumber == 7)
 			{
 				if (value != null && !(value is NpcTalkInst))
 				{
@@ -1088,12 +1088,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1107,7 +1107,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1117,7 +1117,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.time = reader.ReadSingle();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -1127,7 +1127,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.avatarPos = reader.ReadInt32();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value == null)
 				{
@@ -1171,12 +1171,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1223,8 +1223,8 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
@@ -1308,12 +1308,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1323,7 +1323,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.x = reader.ReadSingle();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1333,7 +1333,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.y = reader.ReadSingle();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -1343,7 +1343,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.z = reader.ReadSingle();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value == null)
 				{
@@ -1353,7 +1353,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.rotateY = reader.ReadSingle();
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value != null && !(value is NpcMoveInst))
 				{
@@ -1366,7 +1366,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				ProtoReader.EndSubItem(token, reader);
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value != null && !(value is NpcAppearInst))
 				{
@@ -1426,12 +1426,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1445,7 +1445,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1455,7 +1455,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.scale = reader.ReadSingle();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -1512,12 +1512,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1527,7 +1527,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.moveSpeed = reader.ReadInt32();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1537,7 +1537,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.isCloseToTerrain = reader.ReadBoolean();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -1587,12 +1587,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1606,7 +1606,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1687,12 +1687,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1702,7 +1702,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.soundType = reader.ReadInt32();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1716,7 +1716,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -1726,7 +1726,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.volume = reader.ReadSingle();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value == null)
 				{
@@ -1736,7 +1736,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.stayTime = reader.ReadSingle();
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value == null)
 				{
@@ -1746,7 +1746,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.fadeInTime = reader.ReadSingle();
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value == null)
 				{
@@ -1756,7 +1756,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.fadeOutTime = reader.ReadSingle();
 				continue;
 			}
-			if (num == 7)
+			if (fieldNumber == 7)
 			{
 				if (value == null)
 				{
@@ -1806,12 +1806,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1825,7 +1825,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1905,12 +1905,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -1920,7 +1920,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.inTime = reader.ReadInt32();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -1930,7 +1930,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.stayTime = reader.ReadInt32();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -1940,7 +1940,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.outTIme = reader.ReadInt32();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value == null)
 				{
@@ -1950,7 +1950,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.color = reader.ReadUInt32();
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value == null)
 				{
@@ -1960,7 +1960,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.alpha = reader.ReadSingle();
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value == null)
 				{
@@ -2050,12 +2050,12 @@ public sealed class TSGameStorySerializer : TypeModel
 	{
 		while (true)
 		{
-			int num = reader.ReadFieldHeader();
-			if (num <= 0)
+			int fieldNumber = reader.ReadFieldHeader();
+			if (fieldNumber <= 0)
 			{
 				break;
 			}
-			if (num == 1)
+			if (fieldNumber == 1)
 			{
 				if (value == null)
 				{
@@ -2065,7 +2065,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.id = reader.ReadInt32();
 				continue;
 			}
-			if (num == 2)
+			if (fieldNumber == 2)
 			{
 				if (value == null)
 				{
@@ -2075,7 +2075,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.sceneId = reader.ReadInt32();
 				continue;
 			}
-			if (num == 3)
+			if (fieldNumber == 3)
 			{
 				if (value == null)
 				{
@@ -2085,7 +2085,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.totalTime = reader.ReadInt32();
 				continue;
 			}
-			if (num == 4)
+			if (fieldNumber == 4)
 			{
 				if (value == null)
 				{
@@ -2100,7 +2100,6 @@ public sealed class TSGameStorySerializer : TypeModel
 				{
 					list = new List<BaseStoryInst>();
 				}
-				int fieldNumber = reader.FieldNumber;
 				// Reads consecutive field 4 entries in one pass. Entries separated by other fields
 				// come back to this branch and append to the same list.
 				do
@@ -2121,7 +2120,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				}
 				continue;
 			}
-			if (num == 5)
+			if (fieldNumber == 5)
 			{
 				if (value == null)
 				{
@@ -2131,7 +2130,7 @@ public sealed class TSGameStorySerializer : TypeModel
 				value.isOverPassWeather = reader.ReadBoolean();
 				continue;
 			}
-			if (num == 6)
+			if (fieldNumber == 6)
 			{
 				if (value == null)
 				{
